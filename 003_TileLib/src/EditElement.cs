@@ -89,6 +89,7 @@ namespace TileLib
 
                                 LevelObjects.Add(newObject);
                                 dragObject = newObject;
+                                dragOffsetX = dragOffsetY = 0;
                             }
                         }
                     }
@@ -156,27 +157,27 @@ namespace TileLib
                             PixGame.Instance.CameraX -= gesture.Delta.X;
                             PixGame.Instance.CameraY -= gesture.Delta.Y;
 
-                            // Each axis clamps low first; if the layer is narrower than the screen
-                            // the upper limit falls below BaseX and the camera is never pushed
-                            // below BaseX.
+                            // Each axis clamps high first, then low; if the layer is narrower than
+                            // the screen the upper limit falls below BaseX and the camera is never
+                            // pushed below BaseX.
                             if (ConfineCameraToLevel)
                             {
+                                if (PixGame.Instance.CameraX > EditLayer.BaseX + EditLayer.LayerWidth - PixGame.Instance.ScreenWidth)
+                                {
+                                    PixGame.Instance.CameraX = EditLayer.BaseX + EditLayer.LayerWidth - PixGame.Instance.ScreenWidth;
+                                }
                                 if (PixGame.Instance.CameraX < EditLayer.BaseX)
                                 {
                                     PixGame.Instance.CameraX = EditLayer.BaseX;
                                 }
-                                else if (PixGame.Instance.CameraX > EditLayer.BaseX + EditLayer.LayerWidth - PixGame.Instance.ScreenWidth)
-                                {
-                                    PixGame.Instance.CameraX = EditLayer.BaseX + EditLayer.LayerWidth - PixGame.Instance.ScreenWidth;
-                                }
 
+                                if (PixGame.Instance.CameraY > EditLayer.BaseY + EditLayer.LayerHeight - PixGame.Instance.ScreenHeight)
+                                {
+                                    PixGame.Instance.CameraY = EditLayer.BaseY + EditLayer.LayerHeight - PixGame.Instance.ScreenHeight;
+                                }
                                 if (PixGame.Instance.CameraY < EditLayer.BaseY)
                                 {
                                     PixGame.Instance.CameraY = EditLayer.BaseY;
-                                }
-                                else if (PixGame.Instance.CameraY > EditLayer.BaseY + EditLayer.LayerHeight - PixGame.Instance.ScreenHeight)
-                                {
-                                    PixGame.Instance.CameraY = EditLayer.BaseY + EditLayer.LayerHeight - PixGame.Instance.ScreenHeight;
                                 }
                             }
                         }

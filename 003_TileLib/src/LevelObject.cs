@@ -237,7 +237,7 @@ namespace TileLib
 	{
 		/// <summary>
 		/// Shared by all text blocks; SetFont affects only text blocks created after the call,
-		/// since the scale is copied in the constructor.
+		/// since the font and scale are copied in the constructor.
 		/// </summary>
 		private static PixFont font = PixGame.Instance.DefaultFont;
 		private static float textScale = 1.0f;
@@ -266,6 +266,7 @@ namespace TileLib
 
 		public PixCollidableText()
 		{
+			Font = font;
 			Scale = textScale;
 			SetCollisionGroup("Obstacle");
 			Depth = 0.4f;

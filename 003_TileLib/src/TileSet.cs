@@ -38,8 +38,11 @@ namespace TileLib
 		public int TileWidth { get; set; }
 		public int TileHeight { get; set; }
 		public List<TileAnimation> TileAnimations { get; set; }
+		[XmlIgnore]
 		public int NumTilesX { get; private set; }
+		[XmlIgnore]
 		public int NumTilesY { get; private set; }
+		[XmlIgnore]
 		public PixImage TileImage { get; private set; }
 		
 		public TileSet()
