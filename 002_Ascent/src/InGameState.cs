@@ -55,7 +55,7 @@ namespace Ascent
             }
 
             buttonDock = new ButtonDock { Visible = true };
-            pauseMenu = new Popup("Paused", new DialogInput("Resume", null)))
+            pauseMenu = new Popup("Paused", new DialogInput("Resume", null))
             {
                 Visible = false
             };
