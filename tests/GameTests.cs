@@ -122,11 +122,11 @@ namespace Tests
             play.Frame(0);
             Assert.Equal(cameraX, PixGame.Instance.CameraX);
 
-            play.Tap(Shown<DialogInput>().Single(input => input.Text == "Resume"));
+            play.Tap(Centre(Shown<DialogInput>().Single(input => input.Text == "Resume")));
             Assert.False(menu.Visible);
             Assert.IsType<Dock>(PixGame.Instance.UserInterface.ActiveInputUIElement);
 
-            play.Tap(Button("ShowPauseMenu"));
+            play.Tap(Centre(Button("ShowPauseMenu")));
             Assert.True(menu.Visible);
         }
 

@@ -41,12 +41,22 @@ namespace Tests
         }
 
         /// <summary>
-        /// A finger put down and lifted at the element's centre.
+        /// A finger put down and lifted.
         /// </summary>
-        public void Tap(UIElement element)
+        public void Tap(Microsoft.Xna.Framework.Vector2 at)
         {
-            Frame(0, Finger(9, TouchStatus.Down, Centre(element)));
-            Frame(0, Finger(9, TouchStatus.Up, Centre(element)));
+            Frame(0, Finger(9, TouchStatus.Down, at));
+            Frame(0, Finger(9, TouchStatus.Up, at));
+        }
+
+        /// <summary>
+        /// A finger put down, moved and lifted, with the buttons held throughout.
+        /// </summary>
+        public void Drag(GamePadButtons buttons, Microsoft.Xna.Framework.Vector2 from, Microsoft.Xna.Framework.Vector2 to)
+        {
+            Frame(buttons, Finger(1, TouchStatus.Down, from));
+            Frame(buttons, Finger(1, TouchStatus.Move, to));
+            Frame(buttons, Finger(1, TouchStatus.Up, to));
         }
 
         public static Microsoft.Xna.Framework.Vector2 Centre(UIElement element)

@@ -55,7 +55,7 @@ namespace Ascent
             }
 
             buttonDock = new ButtonDock { Visible = true };
-            pauseMenu = new Popup("Paused", new DialogInput("Resume", null))
+            pauseMenu = new Popup("Paused", new DialogInput("Resume", null), new DialogInput("Edit level", OpenEditor))
             {
                 Visible = false
             };
@@ -125,6 +125,14 @@ namespace Ascent
             foreach (PixCollidableObject obj in objects)
                 obj.Draw();
             Player.Draw();
+        }
+
+        /// <summary>
+        /// Edits the level being played: its layers and its objects.
+        /// </summary>
+        private void OpenEditor()
+        {
+            PixGame.Instance.CurrentState = new LevelEditor { EditLayers = layers, LevelObjects = levelObjects };
         }
     }
 }
