@@ -54,19 +54,28 @@ namespace Tests
         }
 
         [Fact]
-        public void EditorSkipsNullLayersAndKeepsTheCameraOnANarrowLayer()
+        public void EditorSkipsNullLayersAndKeepsTheCameraOnANarrowLayerAndEndsADragLiftedOffIt()
         {
             Play play = new Play();
             TileLayer narrow = new TileLayer(PixGame.Instance.GetImage("Tiles"), 64, 64, 1, 5, 20, 0.5f, "Narrow");
+            List<LevelObjectInstance> levelObjects = new List<LevelObjectInstance>
+            {
+                new LevelObjectInstance { X = 64, Y = 64, DefinitionName = "Sign" }
+            };
             PixGame.Instance.CurrentState = new LevelEditor
             {
                 EditLayers = new List<TileLayer> { narrow, null, TileLayer.Load("Level/Ground.xml") },
-                LevelObjects = new List<LevelObjectInstance>()
+                LevelObjects = levelObjects
             };
 
+            // The sign is dropped with the finger lifted right of the layer; the next drag moves only the camera.
+            play.Frame(GamePadButtons.Select, Finger(1, TouchStatus.Down, new Vector2(80, 80)));
+            play.Frame(GamePadButtons.Select, Finger(1, TouchStatus.Move, new Vector2(100, 100)));
+            play.Frame(GamePadButtons.Select, Finger(1, TouchStatus.Up, new Vector2(400, 100)));
             // 320 wide, the layer can't fill the screen: the camera stays at its left edge.
             play.Drag(0, new Vector2(300, 300), new Vector2(200, 200));
             Assert.Equal((0f, 100f), (PixGame.Instance.CameraX, PixGame.Instance.CameraY));
+            Assert.Equal((84, 84), (levelObjects[0].X, levelObjects[0].Y));
 
             play.Frame(GamePadButtons.Right);
             Assert.Contains(Drawn, call => call.Text == "Ground");

@@ -144,6 +144,9 @@ namespace Tests
             Assert.False(properties.TryGetProperty("Missing", ref missing));
             Assert.Equal(7, missing);
             Assert.Null(properties.GetProperty("Missing"));
+            // The title has no properties element, and a new object has none yet.
+            Assert.False(levelObjects[0].Properties.PropertyExists("Text"));
+            new LevelObjectInstance().Properties.SetProperty("Text", "Bye");
         }
 
         [Fact]

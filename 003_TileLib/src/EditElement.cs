@@ -24,10 +24,15 @@ namespace TileLib
             int mapY = (int)(touch.Position.Y + PixGame.Instance.CameraY) ;
 
             // Touches outside the layer's rectangle return false so the event is not consumed
-            // here; the upper bounds are exclusive, so a layer 320 wide at BaseX 0 accepts 0..319.
+            // here, though a lift there still ends a drag; the upper bounds are exclusive, so a
+            // layer 320 wide at BaseX 0 accepts 0..319.
             if (mapX < EditLayer.BaseX || mapX >= EditLayer.BaseX + EditLayer.LayerWidth ||
                 mapY < EditLayer.BaseY || mapY >= EditLayer.BaseY + EditLayer.LayerHeight)
             {
+                if (touch.TouchState == EPixTouchState.Lifted)
+                {
+                    dragObject = null;
+                }
                 return false;
             }
 

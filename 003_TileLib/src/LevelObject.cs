@@ -21,7 +21,7 @@ namespace TileLib
 	{
 		private Dictionary<String, String> properties;
 
-		public List<KeyValuePair> KeyValuePairs { get; set; }
+		public List<KeyValuePair> KeyValuePairs { get; set; } = new List<KeyValuePair>();
 
 		[XmlIgnore]
 		private Dictionary<String, String> Properties
