@@ -52,7 +52,6 @@ namespace Ascent
             if (text == null)
             {
                 Visible = false;
-                text = null;
             }
             else
             {

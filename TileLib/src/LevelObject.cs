@@ -170,12 +170,11 @@ namespace TileLib
 			else
 			{
 				LevelObjectDefinition definition = LevelObjectDefinition.GetDefinition(DefinitionName);
-				Type t = definition.ObjectType;
 				// For "Smoke" no instance is created here, so InitializeAction receives null and
 				// must create the object itself.
 				if (DefinitionName != "Smoke")
 				{
-					instance = Activator.CreateInstance(t) as Pix2DLocatableObject;
+					instance = Activator.CreateInstance(definition.ObjectType) as Pix2DLocatableObject;
 				}
 				if (definition.InitializeAction != null)
 				{

@@ -224,8 +224,8 @@ namespace TileLib
 			centerY = 0.0f;
 			int numPixels = 0;
 			AccumulateCollisionCenter(entity, mask, ref centerX, ref centerY, ref numPixels);
-			centerX /= (float)numPixels;
-			centerY /= (float)numPixels;
+			centerX /= numPixels;
+			centerY /= numPixels;
 		}
 
 		public void AccumulateCollisionCenter(PixCollidableObject entity, PixMask mask, ref float centerX, ref float centerY, ref int numPixels)
